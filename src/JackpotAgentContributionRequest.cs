@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Without [Serializable], Unity's inspector and JsonUtility skip this struct.
+/// </summary>
+public struct JackpotAgentContributionRequest
+{
+    public string deviceId;
+    public string gameType;
+}
