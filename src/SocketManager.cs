@@ -62,7 +62,7 @@ public class SocketManager : MonoBehaviour
     /// </summary>
     void SimulateBets(float countDownTimer, float totalTime, GameManager.States state)
     {
-        if (state != GameManager.States.Betting) return;
+        if (state != GameManager.States.Running) return;
         if (!allowSimulatedBets) return;
         float ratio = countDownTimer / totalTime;
         if (ratio <= 0.95f && ratio >= 0.15)
