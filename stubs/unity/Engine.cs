@@ -199,7 +199,7 @@ namespace UnityEngine
             {
                 if (root.activeInHierarchy) Changed(root, false);
                 foreach (var g in Tree(root)) g.destroyed = true;
-                foreach (var b in Tree(root).SelectMany(g => g.components).OfType<MonoBehaviour>()) Send(b, "OnDestroy");
+                foreach (var b in Tree(root).SelectMany(g => g.components).OfType<MonoBehaviour>().Where(b => b.awoken)) Send(b, "OnDestroy");
             }
             roots.Clear();
             behaviours.Clear();
