@@ -67,7 +67,7 @@ public class LibraryTests
     [Fact]
     public void CryptoDecryptsTheServersPayloadAndRefusesOthers()
     {
-        Assert.Equal("{\"roundId\":\"R1\"}", Crypto.Decrypt(SceneTests.Encrypt("{\"roundId\":\"R1\"}")));
+        Assert.Equal("{\"roundId\":\"R1\"}", Crypto.Decrypt(Play.Encrypt("{\"roundId\":\"R1\"}")));
         Assert.ThrowsAny<CryptographicException>(() => Crypto.Decrypt(System.Convert.ToBase64String(new byte[48])));
         Assert.Throws<System.FormatException>(() => Crypto.Decrypt("not base64!"));
     }

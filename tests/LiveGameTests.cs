@@ -27,7 +27,7 @@ public sealed class LiveGame
         var plane = (RectTransform)GameObject.FindObjectOfType<Airplane>().transform;
         var trajectory = GameObject.FindObjectOfType<GainsTrajectory>().gameObject;
         Action<GameManager.States> record = s => Changes.Add((s, plane.anchoredPosition, trajectory.activeSelf,
-            manager.ActivityContent.transform.children().Select(t => t.gameObject.GetComponent<ActivityBar>()).Where(b => b.gameObject.activeSelf)
+            manager.ActivityContent.transform.Children().Select(t => t.gameObject.GetComponent<ActivityBar>()).Where(b => b.gameObject.activeSelf)
                 .Select(b => $"{b.ticketNumber.text} {b.win.text} {b.winOutline.gameObject.activeSelf} {b.multiplier.color}").ToArray()));
         GameManager.OnGameStateChanged += record;
         Play.Until(() => string.Concat(Changes.Select(c => (int)c.state)).Contains("0120"), 60);
@@ -39,7 +39,7 @@ public sealed class LiveGame
 
 static class TransformExt
 {
-    public static IEnumerable<Transform> children(this Transform t) => Enumerable.Range(0, t.childCount).Select(t.GetChild);
+    public static IEnumerable<Transform> Children(this Transform t) => Enumerable.Range(0, t.childCount).Select(t.GetChild);
 }
 
 public class LiveGameTests : IClassFixture<LiveGame>
@@ -90,7 +90,7 @@ public class LiveGameTests : IClassFixture<LiveGame>
         Assert.Equal(new[] { "TK-2 (B) 0 False RGBA(0.50, 0.50, 0.50, 1.00)", "TK-1 (A) 20 True RGBA(0.60, 0.30, 1.00, 1.00)" },
             At(GameManager.States.Crashed).bars.Where(b => b.StartsWith("TK")));
         Assert.Contains("Target: 2.00x", game.Log);
-        Assert.NotEmpty(GameManager.Instance.parachuteSpawn.children());
+        Assert.NotEmpty(GameManager.Instance.parachuteSpawn.Children());
         Assert.Contains(GameManager.Instance.OddFrequencies, f => f.fillAmount == 1f);
         Assert.Empty(At(GameManager.States.Running).bars);
     }
@@ -104,7 +104,7 @@ public class LiveGameTests : IClassFixture<LiveGame>
     [Fact]
     public void JackpotsShowTheAgentsContributionsInThreeWidgets()
     {
-        var widgets = GameObject.FindObjectOfType<JackpotManager>().transform.children().Select(t => t.gameObject.GetComponent<JackpotUI>()).ToList();
+        var widgets = GameObject.FindObjectOfType<JackpotManager>().transform.Children().Select(t => t.gameObject.GetComponent<JackpotUI>()).ToList();
         Assert.Equal(new[] { "Bronze Jackpot", "Silver Jackpot", "Gold Jackpot" }, widgets.Select(w => w.Label.text));
         Assert.Equal(new[] { "1234.50", "5678.25", "25000.00" }, widgets.Select(w => w.Amount.text));
         Assert.Equal(new Color(1f, 0.84f, 0f), widgets[2].Amount.color);

@@ -1,4 +1,7 @@
 using System;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Diagnostics;
 using System.Threading;
 using UnityEngine;
@@ -59,5 +62,15 @@ static class Play
         Scenes.LoginManager.Login();
         Until(() => Engine.Scene == 1 || Scenes.LoginError.text != "");
         return Scenes.LoginError.text;
+    }
+
+    /// <summary>
+    /// Encrypts as the game server does, with the game's own key.
+    /// </summary>
+    public static string Encrypt(string json)
+    {
+        using var aes = Aes.Create();
+        aes.Key = Encoding.UTF8.GetBytes((string)typeof(Crypto).GetField("Key", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
+        return Convert.ToBase64String(aes.IV.Concat(aes.EncryptCbc(Encoding.UTF8.GetBytes(json), aes.IV)).ToArray());
     }
 }

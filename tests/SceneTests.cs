@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using Firesplash.GameDevAssets.SocketIO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,7 +27,7 @@ public class SceneTests : IDisposable
 
     static GameObject Find(string name) => Descendants(GameManager.Instance.transform.parent).First(t => t.gameObject.name == name).gameObject;
 
-    static IEnumerable<Transform> Descendants(Transform t) => t.children().SelectMany(c => Descendants(c).Prepend(c));
+    static IEnumerable<Transform> Descendants(Transform t) => t.Children().SelectMany(c => Descendants(c).Prepend(c));
 
     [Fact]
     public void SettingsMenuOpensMovesRunsAndCloses()
@@ -106,19 +104,12 @@ public class SceneTests : IDisposable
     {
         var socket = GameObject.FindObjectOfType<SocketIOCommunicator>().Instance;
         socket.Dispatch("crash", "");
-        socket.Dispatch("crash", Encrypt("{}"));
+        socket.Dispatch("crash", Play.Encrypt("{}"));
         Play.Frames(2);
         Assert.Null(GameManager.Instance.CrashData.roundId);
-        socket.Dispatch("crash", Encrypt("{\"roundId\":\"R9\",\"canPlaceBet\":true,\"timerCountdown\":3,\"timerCountdownValue\":4,\"roundBets\":[],\"pastOdds\":[1.5]}"));
+        socket.Dispatch("crash", Play.Encrypt("{\"roundId\":\"R9\",\"canPlaceBet\":true,\"timerCountdown\":3,\"timerCountdownValue\":4,\"roundBets\":[],\"pastOdds\":[1.5]}"));
         Play.Frames(2);
         Assert.Equal("R9", GameManager.Instance.roundId);
         Assert.Equal("1.50x", GameManager.Instance.OddsHistory[0].text);
-    }
-
-    internal static string Encrypt(string json)
-    {
-        using var aes = Aes.Create();
-        aes.Key = Encoding.UTF8.GetBytes((string)typeof(Crypto).GetField("Key", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
-        return Convert.ToBase64String(aes.IV.Concat(aes.EncryptCbc(Encoding.UTF8.GetBytes(json), aes.IV)).ToArray());
     }
 }

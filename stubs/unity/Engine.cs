@@ -62,7 +62,7 @@ namespace UnityEngine
             return component;
         }
 
-        Component Attach(Component component)
+        internal Component Attach(Component component)
         {
             component.gameObject = this;
             component.name = name;
@@ -70,7 +70,6 @@ namespace UnityEngine
             return component;
         }
 
-        internal void AttachCopy(Component component) => Attach(component);
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
     }
@@ -333,7 +332,7 @@ namespace UnityEngine
             {
                 var copy = component.Copy();
                 if (copy is MonoBehaviour b) b.awoken = b.started = false;
-                g.AttachCopy(copy);
+                g.Attach(copy);
                 map[component] = copy;
             }
             foreach (var child in original.transform.children)
