@@ -17,7 +17,6 @@ namespace UnityEngine
     public class Object
     {
         public string name { get; set; }
-        internal bool destroyed;
 
         public static GameObject Instantiate(GameObject original, Transform parent) => Engine.Clone(original, parent);
 
@@ -29,6 +28,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new();
         bool active = true;
+        internal bool destroyed;
         public Transform transform { get; }
         public GameObject gameObject => this;
 
@@ -182,7 +182,7 @@ namespace UnityEngine
             foreach (var b in Live().Where(b => b.started).ToList()) Send(b, "Update");
             foreach (var c in coroutines.ToList())
             {
-                if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy) c.done = true;
+                if (!c.owner.gameObject.activeInHierarchy) c.done = true;
                 else if (c.frame < frameCount && (c.wait == null || c.wait())) Step(c);
             }
             coroutines.RemoveAll(c => c.done);
@@ -197,8 +197,11 @@ namespace UnityEngine
             foreach (var root in roots.ToList())
             {
                 if (root.activeInHierarchy) Changed(root, false);
-                foreach (var g in Tree(root)) g.destroyed = true;
-                foreach (var b in Tree(root).SelectMany(g => g.components).OfType<MonoBehaviour>().Where(b => b.awoken)) Send(b, "OnDestroy");
+                foreach (var g in Tree(root))
+                {
+                    g.destroyed = true;
+                    foreach (var b in g.components.OfType<MonoBehaviour>().Where(b => b.awoken)) Send(b, "OnDestroy");
+                }
             }
             roots.Clear();
             behaviours.Clear();
@@ -213,7 +216,7 @@ namespace UnityEngine
         }
 
         static IEnumerable<MonoBehaviour> Live() =>
-            behaviours.Where(b => b.enabled && !b.destroyed && b.gameObject.activeInHierarchy);
+            behaviours.Where(b => b.enabled && b.gameObject.activeInHierarchy);
 
         internal static IEnumerable<GameObject> Tree(GameObject g) =>
             new[] { g }.Concat(g.transform.children.SelectMany(c => Tree(c.gameObject)));
