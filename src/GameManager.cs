@@ -110,11 +110,11 @@ public class GameManager : MonoBehaviour
     public void OnCrashData(CrashData crashData)
     {
         // CrashData is stored before the state change because the Crashed handler and
-        // GameInfoManager read it.
+        // GameInfoManager read it; roundId before the bets, which are listed for this round only.
         this.CrashData = crashData;
         PopulateOddHistory(crashData.pastOdds);
-        PopulateBetActivity(crashData.roundBets);
         roundId = crashData.roundId;
+        PopulateBetActivity(crashData.roundBets);
 
         // For disconnection After start
         if (crashData.canPlaceBet)
@@ -272,7 +272,8 @@ public class GameManager : MonoBehaviour
                 // ShowLosingBets.
                 activityBars.Add(activityBar);
 
-
+                // Counted again from all of this round's bets, so each bet is in its bucket once.
+                Array.Clear(frequencies, 0, frequencies.Length);
                 foreach (BetData betD in betActivity)
                 {
                     // Bucket upper bounds are 1.5, 2, 3, 4, 5, 7, 10, 15 and 20, each inclusive;

@@ -46,8 +46,7 @@ public class JackpotManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns null when no agent id is set, but an empty list when the response cannot be parsed,
-    /// so callers must handle both.
+    /// Returns null when no agent id is set, the request fails or its response cannot be parsed.
     /// </summary>
     public async static Task<List<JackpotAgentContribution>> GetJackpotContribution()
     {
@@ -62,16 +61,17 @@ public class JackpotManager : MonoBehaviour
 
         Debug.Log("jackpot request: " + JsonUtility.ToJson(reqBody));
 
-        var request = SocketManager.CreateRequest(JackpotContributionApi, JsonUtility.ToJson(reqBody), "POST");
+        using var request = SocketManager.CreateRequest(JackpotContributionApi, JsonUtility.ToJson(reqBody), "POST");
         request.SendWebRequest();
 
-        // Polls once per frame until the request finishes; the result code is never checked, so an
-        // error body goes straight to the parser.
+        // Polls once per frame until the request finishes.
         while (!request.isDone)
             await Task.Yield();
 
         Debug.Log("JackpotAgentContribution: " + request.downloadHandler.text);
-        List<JackpotAgentContribution> contributions = new();
+        if (request.result != UnityWebRequest.Result.Success)
+            return null;
+        List<JackpotAgentContribution> contributions = null;
         try
         {
             contributions = Wrapper<JackpotAgentContribution>.DeserializeRawJsonList(request.downloadHandler.text);

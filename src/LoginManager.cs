@@ -82,8 +82,8 @@ public class LoginManager : MonoBehaviour
             return;
         }
 
-        // The loading screen is hidden again only on full success; on any error path it stays
-        // visible.
+        // The loading screen covers the form while the requests run; RequestLogin hides it again
+        // when they end, so an error shows and the user can retry.
         loadingScreen.SetActive(true);
 
         StartCoroutine(RequestLogin()); //Request user-information
@@ -119,6 +119,7 @@ public class LoginManager : MonoBehaviour
 
             url = JackpotManager.JackpotApi;
 
+            webRequest.Dispose();
             webRequest = UnityWebRequest.Post(url, form);
             yield return webRequest.SendWebRequest();
 
@@ -166,5 +167,7 @@ public class LoginManager : MonoBehaviour
                 errorMessageText.text = webRequest.downloadHandler.text;
             }
         }
+        loadingScreen.SetActive(false);
+        webRequest.Dispose();
     }
 }

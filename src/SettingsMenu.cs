@@ -88,6 +88,7 @@ public class SettingsMenu : MonoBehaviour
         }
         else if (_settingsOpen && _menuContent.Count == 1)
         {
+            ResetButtonTint();
             _settingsPanel.SetActive(false);
             _settingsInfo.UnTint();
             _settingsOpen = false;
@@ -99,6 +100,8 @@ public class SettingsMenu : MonoBehaviour
             _buttonIndex = 0;
             _menuContent[_currentMenuContent].gameObject.SetActive(false);
             _menuContent.RemoveAt(_currentMenuContent);
+            // Kept on the new top, for the rest of an Update whose Return click went back.
+            _currentMenuContent = _menuContent.Count - 1;
         }
     }
 

@@ -16,6 +16,7 @@ public class LoginTests
         {
             Assert.Equal(error, Play.LogIn(username, password));
             Assert.Equal(0, UnityEngine.Engine.Scene);
+            Assert.False(Scenes.LoginManager.transform.GetChild(0).gameObject.activeSelf, "the loading screen is hidden again");
         }
         finally
         {

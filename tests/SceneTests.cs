@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Firesplash.GameDevAssets.SocketIO;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 
@@ -52,6 +54,28 @@ public class SceneTests : IDisposable
         Play.Keys(KeyCode.Escape);
         Assert.False(Find("Settings panel").activeSelf);
         Assert.Equal(Color.white, info.color);
+
+        // A submenu button that goes back one level: the rest of its frame runs on the root.
+        var back = new UnityEvent();
+        back.AddListener(Find("Settings").GetComponent<SettingsMenu>().Escape);
+        typeof(ContentButtons).GetField("_onClick", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Find("Fullscreen").GetComponent<ContentButtons>(), back);
+        var log = new StringWriter();
+        Engine.Output = log;
+        Play.Keys(KeyCode.Escape, KeyCode.Return, KeyCode.Return);
+        Engine.Output = Console.Out;
+        Assert.False(Find("Display settings").activeSelf);
+        Assert.DoesNotContain("Exception", log.ToString());
+    }
+
+    [Fact]
+    public void BetsOfANewRoundAreListedAtOnceAndCountedOnce()
+    {
+        RoundBet Bet(string ticket, string odd) => new RoundBet { ticketId = ticket, id = "A", roundId = "R2", amountPlaced = "10", selectedOdd = odd };
+        CrashData Update(params RoundBet[] bets) => new CrashData { canPlaceBet = true, timerCountdown = 10, timerCountdownValue = 10, roundId = "R2", roundBets = bets.ToList(), pastOdds = new float[0] };
+        GameManager.Instance.OnCrashData(Update(Bet("TK-1", "2")));
+        Assert.Single(GameManager.Instance.betActivity);
+        GameManager.Instance.OnCrashData(Update(Bet("TK-1", "2"), Bet("TK-2", "3")));
+        Assert.Equal(new[] { 0, 1, 1, 0, 0, 0, 0, 0, 0, 0 }, GameManager.Instance.frequencies);
     }
 
     [Fact]

@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
@@ -38,6 +38,12 @@ namespace UnityEngine.Networking
             };
             request.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
             return request;
+        }
+
+        public void Dispose()
+        {
+            uploadHandler = null;
+            downloadHandler = null;
         }
 
         public void SetRequestHeader(string name, string value) => headers[name] = value;
