@@ -114,8 +114,7 @@ public class LoginManager : MonoBehaviour
 
             form = new WWWForm();
             form.AddField("agentId", GameManager.Id);
-            // The game type sent here is fixed rather than read from GameManager.GameType.
-            form.AddField("gameType", "aviata");
+            form.AddField("gameType", GameManager.GameType);
 
             url = JackpotManager.JackpotApi;
 

@@ -128,14 +128,14 @@ public static class Resolutions
         Screen.SetResolution(ResolutionVal[res].x, ResolutionVal[res].y, FullScreenMode);
     }
     /// <summary>
-    /// A stored 0 under fsKey triggers first-run defaults: resolution index 3 (1366x768) and fsKey
+    /// A stored 0 under fsKey triggers first-run defaults: resolution 1366x768 and fsKey
     /// set to 1. If fsKey is FullScreenKey, choosing windowed later resets the resolution here.
     /// </summary>
     public static void LoadResolutionSettings(string fsKey)
     {
         if (PlayerPrefs.GetInt(fsKey) == 0)
         {
-            PlayerPrefs.SetInt(ResolutionSettings.ResKey, 3);
+            PlayerPrefs.SetInt(ResolutionSettings.ResKey, (int)Res._1366x768);
             PlayerPrefs.SetInt(fsKey, 1);
         }
         LoadResolutionSettings();
