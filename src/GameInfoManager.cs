@@ -85,15 +85,14 @@ public class GameInfoManager : MonoBehaviour
         _preGameElements[index].gameObject.SetActive(true);
         // The previous element is deactivated only when the fade finishes, so both are visible
         // during the crossfade.
-        var x = SprintTask.Run_c(0f, 1f, 0.5f, t =>
+        StartCoroutine(SprintTask.Run_c(0f, 1f, 0.5f, t =>
         {
             _preGameElements[index].alpha = t;
             _preGameElements[preIndex].alpha = 1f - t;
         }, () =>
         {
             _preGameElements[preIndex].gameObject.SetActive(false);
-        });
-        StartCoroutine(x);
+        }));
     }
     /// <summary>
     /// Handle ontimer changed event

@@ -138,8 +138,8 @@ public class GameManager : MonoBehaviour
         // screens.
         if (State == States.Running)
         {
-            OnTimerChanged?.Invoke((float)crashData.timerCountdown,
-                                   (float)crashData.timerCountdownValue, State);
+            OnTimerChanged?.Invoke(crashData.timerCountdown,
+                                   crashData.timerCountdownValue, State);
         }
         else if (State == States.Flying)
         {
@@ -323,7 +323,7 @@ public class GameManager : MonoBehaviour
                 {
                     // Bars are scaled to the largest bucket, so counts of 4 and 2 fill 1 and 0.5.
                     // OddFrequencies needs at least as many entries as frequencies.
-                    OddFrequencies[x].fillAmount = (float)frequencies[x] / (float)frequencies.Max();
+                    OddFrequencies[x].fillAmount = (float)frequencies[x] / frequencies.Max();
                 }
             }
         }
