@@ -10,7 +10,6 @@ using UnityEngine.Networking;
 public class SocketManager : MonoBehaviour
 {
     SocketIOInstance socket;
-    float countdownBuffer;
     bool allowSimulatedBets = true;
     bool isSimulating;
     bool canSimulate;
@@ -34,7 +33,7 @@ public class SocketManager : MonoBehaviour
             {
                 // The payload is decrypted twice: once for the JObject, which is never used, and
                 // once for the struct.
-                JObject data1 = JObject.Parse(Crypto.Decrypt(data));
+                JObject.Parse(Crypto.Decrypt(data));
                 CrashData result = JsonUtility.FromJson<CrashData>(Crypto.Decrypt(data));
 
                 // JsonUtility yields default values for an empty or unmatched payload; such rounds

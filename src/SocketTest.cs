@@ -8,8 +8,6 @@ public class SocketTest : MonoBehaviour
 {
     SocketIOInstance socket;
 
-    int countdownBuffer;
-
     void Start()
     {
         socket = GetComponent<SocketIOCommunicator>().Instance;
@@ -22,7 +20,7 @@ public class SocketTest : MonoBehaviour
             if (!string.IsNullOrEmpty(data))
             {
                 // Throws if the decrypted text is not valid JSON; the parsed result is unused.
-                JObject data1 = JObject.Parse(Crypto.Decrypt(data));
+                JObject.Parse(Crypto.Decrypt(data));
 
                 Debug.Log("Decrypted data: " + Crypto.Decrypt(data));
 
